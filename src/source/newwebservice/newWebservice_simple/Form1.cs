@@ -261,6 +261,15 @@ namespace newWebservice_simple
 		}
 
 		/// <summary>
+		/// 应用程序的主入口点。
+		/// </summary>
+		[STAThread]
+		static void Main()
+		{
+			Application.Run(new Form1());
+		}
+
+		/// <summary>
 		/// 查询余额按钮触发事件
 		/// </summary>
 		/// <param name="sender"></param>
