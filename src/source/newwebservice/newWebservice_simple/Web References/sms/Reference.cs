@@ -13,7 +13,11 @@ namespace newWebservice_simple.sms
 		public WebService()
 		{
 			//服务地址取自App.config
-			this.Url = ConfigurationManager.AppSettings["newWebservice_simple.sms.WebService"];
+			string urlSetting = ConfigurationManager.AppSettings["newWebservice_simple.sms.WebService"];
+			if(urlSetting != null)
+			{
+				this.Url = urlSetting;
+			}
 		}
 
 		/// <summary>
