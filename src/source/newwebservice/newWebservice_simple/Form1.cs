@@ -340,7 +340,7 @@ namespace newWebservice_simple
 			//调用webservice获取返回结果
 			string result = sms.mo(sn,keyValue);
 			//将返回值用换行符分割
-			string[] strReceive = result.Split('\n');
+			string[] strReceive = result.Split(new char[]{'\n'},StringSplitOptions.RemoveEmptyEntries);
 			//获取的短信不为空
 			if(strReceive.Length>0)
 			{
@@ -394,6 +394,8 @@ namespace newWebservice_simple
 		/// </summary>
 		private void getValues()
 		{
+			sn = tex_sn.Text;
+			password = tex_pwd.Text;
 			mobile = tex_mobile.Text;
 			subcode = tex_subcode.Text;
 			//如果需要定时发送
@@ -433,6 +435,8 @@ namespace newWebservice_simple
 		/// <param name="e"></param>
 		private void btn_register_Click(object sender, System.EventArgs e)
 		{
+			//获取界面消息
+			getValues();
 			string result = sms.Register(sn,password,"省份","城市","行业","公司名称","联系人","88888888","13088888888",
 				"123@mail.example","88888888","公司地址","邮编","");
 			//返回值为负数即失败
