@@ -139,7 +139,13 @@ namespace GatewayStub
 			}
 			else if(method == "Register")
 			{
-				Console.WriteLine("注册 " + p["sn"] + ": " + call.InnerXml);
+				//记录公司资料(密码除外)
+				string details = "";
+				foreach(XmlNode node in call.ChildNodes)
+				{
+					details += node.LocalName == "pwd" ? "" : " " + node.LocalName + ":" + node.InnerText;
+				}
+				Console.WriteLine("注册" + details);
 				result = "0";
 			}
 			else
