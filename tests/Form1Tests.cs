@@ -83,14 +83,16 @@ namespace newWebservice_simple.Tests
 				try
 				{
 					Assert.StartsWith("发送成功", Click(form, "btn_send"));
+					Assert.Contains("定时:2030-01-02 03:04:05", shown.ToString());
+					click.Invoke(box, new object[] {EventArgs.Empty});
+					Assert.False(form.Controls["sch_time"].Enabled);
+					Assert.StartsWith("发送成功", Click(form, "btn_send"));
+					Assert.Single(Regex.Matches(shown.ToString(), "定时:"));
 				}
 				finally
 				{
 					Console.SetOut(console);
 				}
-				Assert.Contains("定时:2030-01-02 03:04:05", shown.ToString());
-				click.Invoke(box, new object[] {EventArgs.Empty});
-				Assert.False(form.Controls["sch_time"].Enabled);
 			}
 		}
 
