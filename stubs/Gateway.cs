@@ -110,17 +110,13 @@ namespace GatewayStub
 			doc.Load(context.Request.InputStream);
 			XmlElement call = (XmlElement)doc.SelectSingleNode("/*[local-name()='Envelope']/*[local-name()='Body']/*");
 			string method = call.LocalName;
-			string[] names = {"sn", "pwd", "mobile", "content", "ext", "stime", "rrid"};
-			Dictionary<string, string> p = new Dictionary<string, string>();
-			foreach(string name in names)
-			{
-				p[name] = call[name, "http://tempuri.org/"] == null ? "" : call[name, "http://tempuri.org/"].InnerText;
-			}
+			//参数值，未传为空
+			Func<string, string> p = name => call[name, "http://tempuri.org/"] == null ? "" : call[name, "http://tempuri.org/"].InnerText;
 
 			string result;
 			//注册用明文密码，其余用 序列号+密码 的MD5密钥
-			if(!accounts.TryGetValue(p["sn"], out account)
-				|| p["pwd"] != (method == "Register" ? account.password : getMD5(p["sn"] + account.password)))
+			if(!accounts.TryGetValue(p("sn"), out account)
+				|| p("pwd") != (method == "Register" ? account.password : getMD5(p("sn") + account.password)))
 			{
 				result = "-1";
 			}
@@ -130,7 +126,7 @@ namespace GatewayStub
 			}
 			else if(method == "mt")
 			{
-				result = Send(account, p["mobile"], p["content"], p["ext"], p["stime"], p["rrid"]);
+				result = Send(account, p("mobile"), p("content"), p("ext"), p("stime"), p("rrid"));
 			}
 			else if(method == "mo")
 			{
