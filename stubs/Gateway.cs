@@ -172,7 +172,8 @@ namespace GatewayStub
 			{
 				return "-3";
 			}
-			DateTime time;
+			//定时时间，未定时为当前时间
+			DateTime time = DateTime.Now;
 			if(stime != "" && !DateTime.TryParseExact(stime, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out time))
 			{
 				return "-5";
@@ -186,7 +187,7 @@ namespace GatewayStub
 			foreach(string m in mobiles)
 			{
 				Console.WriteLine("短信 " + id + " 发往 " + m + " 扩展码:" + ext + " "
-					+ (stime != "" ? "定时:" + stime : "时间:" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")) + " 内容:" + content);
+					+ (stime != "" ? "定时:" : "时间:") + time.ToString("yyyy-MM-dd HH:mm:ss") + " 内容:" + content);
 			}
 			return id;
 		}
