@@ -369,8 +369,6 @@ namespace newWebservice_simple
 		/// <returns></returns>
 		public string getMD5(string source)
 		{
-			string strPwd = "";
-
 			try
 			{
 				//创建MD5密钥
@@ -378,9 +376,8 @@ namespace newWebservice_simple
 				//进行UTF8编码得到byte[]类型的密文
 				byte[] bPwd = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(source));      
 				//将得到的密文转换成string类型后去掉"-"
-				strPwd = BitConverter.ToString(bPwd).Replace("-","");
 				//返回加密所需要的类型密文
-				return strPwd;
+				return BitConverter.ToString(bPwd).Replace("-","");
 			}
 				//异常返回0
 			catch(Exception)
