@@ -111,12 +111,12 @@ namespace GatewayStub
 			XmlElement call = (XmlElement)doc.SelectSingleNode("/*[local-name()='Envelope']/*[local-name()='Body']/*");
 			string method = call.LocalName;
 			//参数值，未传为空
-			Func<string, string> p = name => call[name, "http://tempuri.org/"] == null ? "" : call[name, "http://tempuri.org/"].InnerText;
+			Func<string, string> parameter = name => call[name, "http://tempuri.org/"] == null ? "" : call[name, "http://tempuri.org/"].InnerText;
 
 			string result;
 			//注册用明文密码，其余用 序列号+密码 的MD5密钥
-			if(!accounts.TryGetValue(p("sn"), out account)
-				|| p("pwd") != (method == "Register" ? account.password : getMD5(p("sn") + account.password)))
+			if(!accounts.TryGetValue(parameter("sn"), out account)
+				|| parameter("pwd") != (method == "Register" ? account.password : getMD5(parameter("sn") + account.password)))
 			{
 				result = "-1";
 			}
@@ -126,7 +126,7 @@ namespace GatewayStub
 			}
 			else if(method == "mt")
 			{
-				result = Send(account, p("mobile"), p("content"), p("ext"), p("stime"), p("rrid"));
+				result = Send(account, parameter("mobile"), parameter("content"), parameter("ext"), parameter("stime"), parameter("rrid"));
 			}
 			else if(method == "mo")
 			{
@@ -161,9 +161,9 @@ namespace GatewayStub
 		private static string Send(Account account, string mobile, string content, string ext, string stime, string rrid)
 		{
 			string[] mobiles = mobile.Split(',');
-			foreach(string m in mobiles)
+			foreach(string number in mobiles)
 			{
-				if(!Regex.IsMatch(m, @"^1\d{10}$"))
+				if(!Regex.IsMatch(number, @"^1\d{10}$"))
 				{
 					return "-2";
 				}
@@ -184,9 +184,9 @@ namespace GatewayStub
 			}
 			account.balance -= mobiles.Length;
 			string id = rrid != "" ? rrid : (++lastId).ToString();
-			foreach(string m in mobiles)
+			foreach(string number in mobiles)
 			{
-				Console.WriteLine("短信 " + id + " 发往 " + m + " 扩展码:" + ext + " "
+				Console.WriteLine("短信 " + id + " 发往 " + number + " 扩展码:" + ext + " "
 					+ (stime != "" ? "定时:" : "时间:") + time.ToString("yyyy-MM-dd HH:mm:ss") + " 内容:" + content);
 			}
 			return id;
